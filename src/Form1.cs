@@ -36,9 +36,51 @@ namespace onyx {
         private System.Windows.Forms.Timer timer1;
         private Label label1;
 
+        public Form1() {
+            InitializeComponent();
+
+            settings = new XmlDocument();
+            settings.Load("Settings.xml");
+            mainNode = settings.DocumentElement;
+
+            grammarFile = mainNode.ChildNodes.Item(0).Attributes.Item(0).Value;
+            defaultBrowser = mainNode.ChildNodes.Item(1).Attributes.Item(0).Value;
+            defaultChat = mainNode.ChildNodes.Item(2).Attributes.Item(0).Value;
+            timeFormat = mainNode.ChildNodes.Item(3).Attributes.Item(0).Value;
+            dateFormat = mainNode.ChildNodes.Item(4).Attributes.Item(0).Value;
+
+            dictateMode = mainNode.Attributes.Item(1).Value.Contains(".{656}");
+            dictateModeStr = dictateMode ? "on" : "off";
+            debugMode = mainNode.Attributes.Item(1).Value.Contains(".{101}");
+            debugModeStr = debugMode ? "on" : "off";
+
+            if (defaultBrowser == "") {
+                setDefaultSetting("01", true);
+                setDefaultSetting("02", true);
+                setDefaultSetting("04", true);
+                setDefaultSetting("date", true);
+            }
+
+            grm = new XmlDocument();
+            grm.Load(grammarFile);
+
+            objSpeech = new SpVoice();
+            objReco = new SpSharedRecoContext();
+            objReco.Recognition += new _ISpeechRecoContextEvents_RecognitionEventHandler(objReco_Recognition);
+            grammar = objReco.CreateGrammar(0);
+
+            LoadPlugs();
+
+            timer2 = new System.Windows.Forms.Timer();
+            timer2.Interval = 20;
+            timer2.Tick += new EventHandler(this.timer2_Tick);
+
+            timer1.Start();
+        }
+
         void LoadPlugs() {
 
-            plugsPath = mainNode["plugins"].Attributes.Item(0).Value + "\\";
+            plugsPath = mainNode["plugins"].Attributes.Item(0).Value + Path.DirectorySeparatorChar;
 
             String[] pFiles = Directory.GetFiles(plugsPath);
 
@@ -103,6 +145,10 @@ namespace onyx {
                     }
                 }
             }
+
+            grm.Save(grammarFile);
+            grammar.CmdLoadFromFile(grammarFile, SpeechLoadOption.SLODynamic);
+            grammar.CmdSetRuleIdState(0, SpeechRuleState.SGDSActive);
         }
 
         void setDefaultSetting(String p, bool firstTime) {
@@ -483,6 +529,8 @@ namespace onyx {
                         Scare("the current date is " + date);
 
                     } else {
+                        dateFormat = "%D% %M% %Y%";
+                        setDefaultSetting("date", false);
                         cpanel.label2.Text = "<\"date\"> date format set to DAY MONTH YEAR";
                         Scare("date format set to DAY MONTH YEAR");
                     }
