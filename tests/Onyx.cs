@@ -8,6 +8,8 @@ using System.Windows.Forms;
 using System.Xml;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace onyx {
     public class Phrases : TextReader {
 
@@ -25,19 +27,26 @@ namespace onyx {
         public StringWriter spoken = new StringWriter();
         public String folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
-        public Onyx(String modes = ".{656}", bool browser = false, String plugins = "") {
+        public Onyx(String modes = ".{656}", bool browser = false, String plugins = "", bool plugin = false) {
             String recorder = Path.Combine(folder, "recorder.sh");
             Directory.CreateDirectory(Path.Combine(folder, "plugins"));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Grammar.xml"), Path.Combine(folder, "Grammar.xml"));
             File.WriteAllText(recorder, "#!/bin/sh\necho \"$@\" > ran.txt\n");
             Process.Start("chmod", "+x " + recorder).WaitForExit();
             File.WriteAllText(Path.Combine(folder, "Settings.xml"), "<onyx splash=\"0\" modes=\"" + modes + "\"><grammar file=\"Grammar.xml\" /><browser path=\"" + (browser ? recorder : "null") + "\" /><chat path=\"" + recorder + "\" /><time format=\"12\" /><date format=\"%Y% %M% %D%\" /><plugins path=\"plugins\">" + plugins + "</plugins></onyx>");
+            if (plugin) {
+                Plug();
+            }
             Environment.CurrentDirectory = folder;
             Console.SetIn(phrases);
             Console.SetOut(spoken);
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             form = new Form1();
             form.Show();
+        }
+
+        public void Plug() {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins", "echo.dll"), Path.Combine(folder, "plugins", "echo.dll"));
         }
 
         public Onyx Open() {
@@ -75,7 +84,7 @@ namespace onyx {
         public String Setting(String path) {
             XmlDocument settings = new XmlDocument();
             settings.Load("Settings.xml");
-            return settings.SelectSingleNode(path).Value;
+            return settings.SelectSingleNode(path).InnerText;
         }
 
         public void Pump(Func<bool> done) {

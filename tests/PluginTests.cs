@@ -1,0 +1,33 @@
+using System;
+using Xunit;
+
+namespace onyx {
+    public class PluginTests {
+
+        [Fact]
+        public void PluginIsRegisteredAndAnswersItsCommand() {
+            using (Onyx onyx = new Onyx(plugin: true).Open()) {
+                Assert.Equal("echo:9", onyx.Setting("/onyx/plugins"));
+                Assert.Equal("<plug \"echo\" v.1.0 by onyx>", onyx.Say("echo hello world"));
+                Assert.Equal("hello world", onyx.spoken.ToString().Trim());
+            }
+        }
+
+        [Fact]
+        public void PluginWhoseFileIsGoneIsDropped() {
+            using (Onyx onyx = new Onyx(plugins: "gone:7").Open()) {
+                Assert.Equal("", onyx.Setting("/onyx/plugins"));
+            }
+        }
+
+        [Fact]
+        public void PlugsRegistersAnAddedPlugin() {
+            using (Onyx onyx = new Onyx().Open()) {
+                onyx.Plug();
+                Assert.Equal("<\"plugs\"> reloading onyx plugs", onyx.Say("plugs"));
+                Assert.Equal("echo:9", onyx.Setting("/onyx/plugins"));
+                Assert.Equal("<plug \"echo\" v.1.0 by onyx>", onyx.Say("echo again"));
+            }
+        }
+    }
+}
