@@ -50,6 +50,7 @@ namespace SpeechLib {
     public class ISpeechRecoGrammar {
         public XmlDocument rules;
         public bool active;
+        static char[] blanks = { ' ', '\t', '\r', '\n' };
 
         public void CmdLoadFromFile(String FileName, SpeechLoadOption LoadOption) {
             XmlDocument doc = new XmlDocument();
@@ -62,16 +63,14 @@ namespace SpeechLib {
         }
 
         public ISpeechRecoResult Recognize(String phrase) {
-            String[] words = phrase.ToLower().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] words = phrase.ToLower().Split(blanks, StringSplitOptions.RemoveEmptyEntries);
             if (!active || rules == null || words.Length == 0) {
                 return null;
             }
             foreach (XmlElement rule in rules.SelectNodes("/GRAMMAR/RULE[@TOPLEVEL='ACTIVE']")) {
                 List<String> found = null;
                 if (Sequence(rule.ChildNodes, 0, words, 0, new List<String>(), (end, vals) => {
-                    if (end == words.Length) {
-                        found = vals;
-                    }
+                    found = vals;
                     return end == words.Length;
                 })) {
                     ISpeechRecoResult result = new ISpeechRecoResult();
@@ -100,7 +99,7 @@ namespace SpeechLib {
 
         bool Match(XmlNode node, String[] words, int i, List<String> vals, Func<int, List<String>, bool> next) {
             if (node.NodeType == XmlNodeType.Text) {
-                foreach (String word in node.Value.ToLower().Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)) {
+                foreach (String word in node.Value.ToLower().Split(blanks, StringSplitOptions.RemoveEmptyEntries)) {
                     if (i == words.Length || words[i] != word) {
                         return false;
                     }
