@@ -374,6 +374,10 @@ namespace onyx {
 
         private void objReco_Recognition(int StreamNumber, object StreamPosition, SpeechRecognitionType RecognitionType, ISpeechRecoResult Result) {
 
+            if (cpanel == null) {
+                return;
+            }
+
             ISpeechPhraseInfo res = Result.PhraseInfo;
             String commandString = GetCommandString(res, debugMode);
 
@@ -557,7 +561,7 @@ namespace onyx {
 
                     for (int i = 0; i < onyxPlugs.Length; i++) {
 
-                        if (commandString.StartsWith("{" + onyxPlugs[i].selector)) {
+                        if (onyxPlugs[i] != null && commandString.StartsWith("{" + onyxPlugs[i].selector)) {
 
                             cpanel.label2.Text = "<plug \"" + onyxPlugs[i].name + "\" v." + onyxPlugs[i].version + " by " + onyxPlugs[i].author + ">";
                             onyxPlugs[i].cmdString = commandString;

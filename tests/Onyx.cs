@@ -20,12 +20,28 @@ namespace onyx {
         }
     }
 
+    public class Context : SynchronizationContext {
+
+        public SynchronizationContext forms;
+
+        public override void Post(SendOrPostCallback d, Object state) {
+            forms.Post(s => {
+                try {
+                    d(s);
+                } catch (Exception e) {
+                    Onyx.thrown = e;
+                }
+            }, state);
+        }
+    }
+
     public class Onyx : IDisposable {
 
         public Form1 form;
         public Phrases phrases = new Phrases();
         public StringWriter spoken = new StringWriter();
         public String folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        public static Exception thrown;
 
         public Onyx(String modes = ".{656}", bool browser = false, String plugins = "", bool plugin = false) {
             String recorder = Path.Combine(folder, "recorder.sh");
@@ -42,6 +58,8 @@ namespace onyx {
             Console.SetOut(spoken);
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             form = new Form1();
+            form.objReco.context = new Context { forms = form.objReco.context };
+            thrown = null;
             form.Show();
         }
 
@@ -89,11 +107,12 @@ namespace onyx {
 
         public void Pump(Func<bool> done) {
             DateTime end = DateTime.Now.AddSeconds(20);
-            while (!done()) {
+            while (thrown == null && !done()) {
                 Assert.True(DateTime.Now < end, "timed out");
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
+            Assert.Null(thrown);
         }
 
         public void Dispose() {

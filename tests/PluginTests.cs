@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace onyx {
@@ -17,6 +18,14 @@ namespace onyx {
         public void PluginWhoseFileIsGoneIsDropped() {
             using (Onyx onyx = new Onyx(plugins: "gone:7").Open()) {
                 Assert.Equal("", onyx.Setting("/onyx/plugins"));
+            }
+            using (Onyx onyx = new Onyx(plugins: "gone:7", plugin: true).Open()) {
+                Assert.Equal("echo:9", onyx.Setting("/onyx/plugins"));
+                File.Delete(Path.Combine("plugins", "echo.dll"));
+                onyx.Say("plugs");
+                Assert.Equal("", onyx.Setting("/onyx/plugins"));
+                onyx.phrases.lines.Add("echo hello");
+                Assert.StartsWith("<\"time\">", onyx.Say("time"));
             }
         }
 

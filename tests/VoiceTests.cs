@@ -10,6 +10,8 @@ namespace onyx {
             using (Onyx onyx = new Onyx()) {
                 Assert.True(onyx.form.Visible);
                 Assert.Null(onyx.form.cpanel);
+                onyx.phrases.lines.Add("time");
+                onyx.Pump(() => onyx.phrases.lines.Count == 0);
                 onyx.Open();
                 Assert.False(onyx.form.Visible);
                 Assert.Equal(new Point(0, 0), onyx.form.cpanel.Location);
