@@ -88,19 +88,22 @@ namespace onyx {
 
             for (int it1 = 0; it1 < pFiles.Length; it1++) {
 
-                if (pFiles[it1].Contains(".dll")) {
+                if (Path.GetExtension(pFiles[it1]) == ".dll") {
 
                     Assembly a = Assembly.LoadFrom(pFiles[it1]);
 
                     Type t = a.GetType("onyx.onyxPlugin");
+                    if (t == null) {
+                        continue;
+                    }
                     Object objP = Activator.CreateInstance(t);
 
                     if (mainNode["plugins"].InnerText != "") {
-                        if (!mainNode["plugins"].InnerText.Contains(pFiles[it1].Remove(0, 8).Replace(".dll", ""))) {
-                            mainNode["plugins"].InnerText = mainNode["plugins"].InnerText + ";" + pFiles[it1].Remove(0, 8).Replace(".dll", "") + ":" + t.GetField("selector").GetValue(objP).ToString();
+                        if (!(";" + mainNode["plugins"].InnerText).Contains(";" + Path.GetFileNameWithoutExtension(pFiles[it1]) + ":")) {
+                            mainNode["plugins"].InnerText = mainNode["plugins"].InnerText + ";" + Path.GetFileNameWithoutExtension(pFiles[it1]) + ":" + t.GetField("selector").GetValue(objP).ToString();
                         }
                     } else {
-                        mainNode["plugins"].InnerText = mainNode["plugins"].InnerText + pFiles[it1].Remove(0, 8).Replace(".dll", "") + ":" + t.GetField("selector").GetValue(objP).ToString();
+                        mainNode["plugins"].InnerText = mainNode["plugins"].InnerText + Path.GetFileNameWithoutExtension(pFiles[it1]) + ":" + t.GetField("selector").GetValue(objP).ToString();
                     }
 
                     settings.Save("Settings.xml");
@@ -135,7 +138,7 @@ namespace onyx {
 
                         if (plugins.Length > 1) {
 
-                            mainNode.ChildNodes.Item(mainNode.ChildNodes.Count - 1).InnerText = mainNode.ChildNodes.Item(mainNode.ChildNodes.Count - 1).InnerText.Replace(plugins[it2] + ";", "");
+                            mainNode.ChildNodes.Item(mainNode.ChildNodes.Count - 1).InnerText = (";" + mainNode.ChildNodes.Item(mainNode.ChildNodes.Count - 1).InnerText + ";").Replace(";" + plugins[it2] + ";", ";").Trim(';');
 
                         } else {
                             mainNode.ChildNodes.Item(mainNode.ChildNodes.Count - 1).InnerText = mainNode.ChildNodes.Item(mainNode.ChildNodes.Count - 1).InnerText.Replace(plugins[it2], "");

@@ -43,13 +43,13 @@ namespace onyx {
         public String folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         public static Exception thrown;
 
-        public Onyx(String modes = ".{656}", bool browser = false, String plugins = "", bool plugin = false) {
+        public Onyx(String modes = ".{656}", bool browser = false, String plugins = "", bool plugin = false, String path = "plugins") {
             String recorder = Path.Combine(folder, "recorder.sh");
             Directory.CreateDirectory(Path.Combine(folder, "plugins"));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Grammar.xml"), Path.Combine(folder, "Grammar.xml"));
             File.WriteAllText(recorder, "#!/bin/sh\necho \"$@\" > ran.txt\n");
             Process.Start("chmod", "+x " + recorder).WaitForExit();
-            File.WriteAllText(Path.Combine(folder, "Settings.xml"), "<onyx splash=\"0\" modes=\"" + modes + "\"><grammar file=\"Grammar.xml\" /><browser path=\"" + (browser ? recorder : "null") + "\" /><chat path=\"" + recorder + "\" /><time format=\"12\" /><date format=\"%Y% %M% %D%\" /><plugins path=\"plugins\">" + plugins + "</plugins></onyx>");
+            File.WriteAllText(Path.Combine(folder, "Settings.xml"), "<onyx splash=\"0\" modes=\"" + modes + "\"><grammar file=\"Grammar.xml\" /><browser path=\"" + (browser ? recorder : "null") + "\" /><chat path=\"" + recorder + "\" /><time format=\"12\" /><date format=\"%Y% %M% %D%\" /><plugins path=\"" + path + "\">" + plugins + "</plugins></onyx>");
             if (plugin) {
                 Plug();
             }
