@@ -430,7 +430,6 @@ namespace onyx {
                         cpanel.label2.Text = "<\"configure\"> onyx settings file";
                         Scare("Configuring onyx Settings");
 
-                        Process proc = new Process();
                         Process.Start("C:\\WINDOWS\\notepad.exe", "Settings.xml");
 
                     } else if (cmdString == "01") {
@@ -466,7 +465,6 @@ namespace onyx {
 
                         cpanel.label2.Text = "<\"internet\"> web browser starting";
 
-                        Process proc = new Process();
                         Process.Start(defaultBrowser);
                         Scare("web browser starting");
 
@@ -494,7 +492,6 @@ namespace onyx {
 
                         cpanel.label2.Text = "<\"internet\"> web browser directing to \"http://" + temp;
 
-                        Process proc = new Process();
                         Process.Start(defaultBrowser, temp);
                         Scare("web browser directing to " + temp);
                     }
@@ -507,7 +504,6 @@ namespace onyx {
 
                     cpanel.label2.Text = "<\"chat\"> chat client starting";
 
-                    Process proc = new Process();
                     Process.Start(defaultChat);
                     Scare("chat client starting");
 
@@ -599,9 +595,8 @@ namespace onyx {
             return temp.Split('-');
         }
 
-        String GetCommandString(ISpeechPhraseInfo iSpeechPhraseInfo, bool debugMode) {
+        String GetCommandString(ISpeechPhraseInfo result, bool debugMode) {
 
-            ISpeechPhraseInfo result = iSpeechPhraseInfo;
             String cmdString = "{";
 
             //ID
