@@ -390,19 +390,19 @@ namespace onyx {
                 if (commandString == "{01-02}") {
                     cpanelDisable = false;
                     cpanel.label2.Text = "<\"enable\"> onyx enabled";
-                    Scare("Onyx Enabled");
+                    Speak("Onyx Enabled");
                 }
             } else {
                 if (commandString == "{01-01}") {
 
                     cpanelDisable = true;
                     cpanel.label2.Text = "<\"disable\"> onyx disabled";
-                    Scare("onyx Disabled");
+                    Speak("onyx Disabled");
 
                 } else if (commandString == "{00-00}") {
 
                     cpanel.label2.Text = "<\"exit\"> onyx shutting down..";
-                    Scare("onyx Shutting Down");
+                    Speak("onyx Shutting Down");
 
                     Application.Exit();
 
@@ -428,31 +428,31 @@ namespace onyx {
                     if (cmdString == "00") {
 
                         cpanel.label2.Text = "<\"configure\"> onyx settings file";
-                        Scare("Configuring onyx Settings");
+                        Speak("Configuring onyx Settings");
 
                         Process.Start("C:\\WINDOWS\\notepad.exe", "Settings.xml");
 
                     } else if (cmdString == "01") {
 
                         cpanel.label2.Text = "<\"configure\"> internet settings";
-                        Scare("Configuring Internet Settings");
+                        Speak("Configuring Internet Settings");
 
                     } else if (cmdString == "02") {
 
                         cpanel.label2.Text = "<\"configure\"> chat settings";
-                        Scare("Configuring Instant Messenger Settings");
+                        Speak("Configuring Instant Messenger Settings");
 
                     } else if (cmdString == "03") {
 
                         cpanel.label2.Text = "<\"configure\"> media settings";
-                        Scare("Configuring Media Settings");
+                        Speak("Configuring Media Settings");
 
                     } else if (cmdString == "04") {
 
                         timeFormat = args[2];
 
                         cpanel.label2.Text = "<\"configure\"> setting time format to " + timeFormat + "-hour format";
-                        Scare("setting time format to " + timeFormat + "-hour format");
+                        Speak("setting time format to " + timeFormat + "-hour format");
                     }
 
                     setDefaultSetting(cmdString, false);
@@ -466,7 +466,7 @@ namespace onyx {
                         cpanel.label2.Text = "<\"internet\"> web browser starting";
 
                         Process.Start(defaultBrowser);
-                        Scare("web browser starting");
+                        Speak("web browser starting");
 
                     } else if (args[1] == "02") {
 
@@ -493,23 +493,23 @@ namespace onyx {
                         cpanel.label2.Text = "<\"internet\"> web browser directing to \"http://" + temp;
 
                         Process.Start(defaultBrowser, temp);
-                        Scare("web browser directing to " + temp);
+                        Speak("web browser directing to " + temp);
                     }
 
                 } else if (commandString.StartsWith("{04") && defaultBrowser == "null") {
                     cpanel.label2.Text = "<\"internet\"> web browser undefined";
-                    Scare("cannot start web browser");
+                    Speak("cannot start web browser");
 
                 } else if (commandString.StartsWith("{05") && defaultChat != "null") {
 
                     cpanel.label2.Text = "<\"chat\"> chat client starting";
 
                     Process.Start(defaultChat);
-                    Scare("chat client starting");
+                    Speak("chat client starting");
 
                 } else if (commandString.StartsWith("{05") && defaultChat == "null") {
                     cpanel.label2.Text = "<\"chat\"> chat client undefined";
-                    Scare("cannot start chat client");
+                    Speak("cannot start chat client");
 
                 } else if (commandString.StartsWith("{07")) {
 
@@ -517,10 +517,10 @@ namespace onyx {
                         String time = GetTime();
 
                         cpanel.label2.Text = "<\"time\"> the current time is " + time;
-                        Scare("the current time is " + time);
+                        Speak("the current time is " + time);
                     } else {
                         cpanel.label2.Text = "<\"time\"> time format set to " + timeFormat + "-hour format";
-                        Scare("time format set to " + timeFormat + "-hour format");
+                        Speak("time format set to " + timeFormat + "-hour format");
                     }
 
                 } else if (commandString.StartsWith("{08")) {
@@ -529,32 +529,32 @@ namespace onyx {
                         String date = GetDate();
 
                         cpanel.label2.Text = "<\"date\"> the current date is " + date;
-                        Scare("the current date is " + date);
+                        Speak("the current date is " + date);
 
                     } else {
                         dateFormat = "%D% %M% %Y%";
                         setDefaultSetting("date", false);
                         cpanel.label2.Text = "<\"date\"> date format set to DAY MONTH YEAR";
-                        Scare("date format set to DAY MONTH YEAR");
+                        Speak("date format set to DAY MONTH YEAR");
                     }
 
                 } else if (commandString.StartsWith("{656")) {
 
                     setDefaultSetting(commandString.Replace("{", "").Replace("}", ""), false);
                     cpanel.label2.Text = "<\"dictate\"> dictation mode " + dictateModeStr;
-                    Scare("dictation mode " + dictateModeStr);
+                    Speak("dictation mode " + dictateModeStr);
 
                 } else if (commandString.StartsWith("{101")) {
 
                     setDefaultSetting(commandString.Replace("{", "").Replace("}", ""), false);
                     cpanel.label2.Text = "<\"debug\"> debugging mode " + debugModeStr;
-                    Scare("debugging mode " + debugModeStr);
+                    Speak("debugging mode " + debugModeStr);
 
                 } else if (commandString == "{100-00}") {
 
                     LoadPlugs();
                     cpanel.label2.Text = "<\"plugs\"> reloading onyx plugs";
-                    Scare("reloading onyx plugs");
+                    Speak("reloading onyx plugs");
 
                 } else {
 
@@ -569,7 +569,7 @@ namespace onyx {
                             onyxPlugs[i].param[2] = Result.PhraseInfo.GetText(0, -1, true);
                             String text = onyxPlugs[i].CallPlugin();
 
-                            Scare(text);
+                            Speak(text);
 
                         }
 
@@ -581,7 +581,7 @@ namespace onyx {
             }
         }
 
-        void Scare(String p) {
+        void Speak(String p) {
             if (dictateMode == true) {
                 objSpeech.Speak(p.ToLower().Replace("onyx", "awnicks"), SpeechVoiceSpeakFlags.SVSFDefault);
             }
